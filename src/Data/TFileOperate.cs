@@ -1,0 +1,119 @@
+using System.IO.IsolatedStorage;
+using System.IO;
+
+namespace ContacterBook.Data
+{
+	public class TFileOperate
+	{
+		public TFileOperate() 
+		{
+		}
+		public static void newFolder(string folderPath)
+		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				string folderName = folderPath;
+				folderName = folderName.ToString();
+				if (!myIsolatedStorage.DirectoryExists(folderName))
+				{
+					myIsolatedStorage.CreateDirectory(folderName);
+				}
+			}
+		}
+		public static void newFile(string filePathAndName, string fileContent)
+		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				string fileName = filePathAndName;
+				fileName = fileName.ToString();
+				if (myIsolatedStorage.FileExists(fileName))
+				{
+					myIsolatedStorage.DeleteFile(fileName);
+				}
+				using (StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.OpenOrCreate, myIsolatedStorage)))
+				{
+					sw.Write(fileContent);
+					sw.Close();
+					sw.Dispose();
+				}
+			}
+		}
+		public static void delFile(string filePathAndName)
+		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				if (myIsolatedStorage.FileExists(filePathAndName))
+				{
+					myIsolatedStorage.DeleteFile(filePathAndName);
+				}
+			}
+		}
+		public static void delFolder(string folderPath)
+		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				if (myIsolatedStorage.DirectoryExists(folderPath))
+				{
+					myIsolatedStorage.DeleteDirectory(folderPath);
+				}
+			}
+		}
+		public static void delAllFile(string path)
+		{
+			delFolder(path);
+		}
+		public static void copyFile(string oldPath, string newPath)
+		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				if (myIsolatedStorage.FileExists(oldPath))
+				{
+					myIsolatedStorage.CopyFile(oldPath, newPath, true);
+				}
+			}
+		}
+        public static void copyFile(Stream stream, string newPath)
+        {
+            using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(newPath, FileMode.Create, myIsolatedStorage))
+                {
+                    byte[] buffer = new byte[stream.Length];
+                    stream.Read(buffer, 0, buffer.Length);
+                    fileStream.Write(buffer, 0, buffer.Length);
+                }
+            }
+        }
+		public static void copyFolder(string oldPath, string newPath)
+		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				DirectoryInfo dir = new DirectoryInfo(oldPath);
+				FileInfo[] file = dir.GetFiles();
+				foreach (FileInfo f in file)
+				{
+					copyFile(oldPath, newPath);
+				}
+				DirectoryInfo[] folder = dir.GetDirectories();
+				foreach (DirectoryInfo d in folder) 
+				{ 
+					copyFolder(oldPath+"/"+d.Name, newPath+"/"+d.Name); 
+				}
+			}
+		}
+		public static void moveFile(string oldPath, string newPath)
+		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				myIsolatedStorage.MoveFile(oldPath, newPath);
+			}
+		}
+		public static void moveFolder(string oldPath, string newPath)
+		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				myIsolatedStorage.MoveDirectory(oldPath, newPath);
+			}
+		}
+	}
+}

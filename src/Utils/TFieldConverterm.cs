@@ -1,0 +1,18 @@
+using System;
+using System.Windows.Data;
+
+namespace ContacterBook.Utils
+{
+    public class TFieldConverterm : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
