@@ -213,8 +213,7 @@ namespace ContacterBook.Data
                     if (isoFile.FileExists(addressXmlPath))
                     {
                         isoFile.DeleteFile(addressXmlPath);
-                        Stream inStream = TitleContainer.OpenStream(addressXmlPath);
-                        addBookParser.Parse(inStream);                      
+                        loadAddBookFromFile();
                     }
                 }
             }
@@ -311,7 +310,8 @@ namespace ContacterBook.Data
 
         public static List<String> defaultBatchSendNumbers()
         {
-            return null;
+            string numbers = ApplicationSettings["DefaultSendNumbers"] as string;
+            return new List<String>(numbers.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         /// <summary>
@@ -328,18 +328,21 @@ namespace ContacterBook.Data
             interfaceURL = interfaceURL + "&p=" + System.Net.HttpUtility.UrlEncode(myInfo);
             TAddBookParser parser = new TAddBookParser();
             WebClient client = new WebClient();
+            System.Threading.ManualResetEvent completed = new System.Threading.ManualResetEvent(false);
             client.OpenReadCompleted += (s, e) =>
             {
                 parser.Parse(e.Result);
-                string from = parser.headers["gets"];
-                fileUrl = parser.headers["文件"];
-                if (!parser.success || parser.headers["gets"] == null || parser.headers["文件"] == null)
+                string from = parser.headers.ContainsKey("gets") ? parser.headers["gets"] : null;
+                fileUrl = parser.headers.ContainsKey("文件") ? parser.headers["文件"] : null;
+                if (!parser.success || from == null || fileUrl == null)
                 {
                     MessageBox.Show("网络故障解析服务器数据失败，请重试！");
                     throw new Exception();
                 }
+                completed.Set();
             };
             client.OpenReadAsync(new Uri(interfaceURL));
+            completed.WaitOne();
             if (fileUrl == null) return null;
             string dataURL = (ApplicationSettings["ProtocolAndHostName"] as string) + "/" + fileUrl;
             return dataURL;

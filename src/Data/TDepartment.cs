@@ -10,7 +10,6 @@ using System.Linq;
 using System.Text;
 using ContacterBook.Model;
 using System.Windows;
-using System.Windows.Controls; 
 
 namespace ContacterBook.Data
 {

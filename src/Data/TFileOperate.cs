@@ -88,16 +88,16 @@ namespace ContacterBook.Data
 		{
 			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
 			{
-				DirectoryInfo dir = new DirectoryInfo(oldPath);
-				FileInfo[] file = dir.GetFiles();
-				foreach (FileInfo f in file)
+				myIsolatedStorage.CreateDirectory(newPath);
+				string[] file = myIsolatedStorage.GetFileNames(oldPath + "/*");
+				foreach (string f in file)
 				{
-					copyFile(oldPath, newPath);
+					copyFile(oldPath + "/" + f, newPath + "/" + f);
 				}
-				DirectoryInfo[] folder = dir.GetDirectories();
-				foreach (DirectoryInfo d in folder) 
+				string[] folder = myIsolatedStorage.GetDirectoryNames(oldPath + "/*");
+				foreach (string d in folder) 
 				{ 
-					copyFolder(oldPath+"/"+d.Name, newPath+"/"+d.Name); 
+					copyFolder(oldPath+"/"+d, newPath+"/"+d); 
 				}
 			}
 		}
