@@ -277,8 +277,7 @@ namespace ContacterBook
         }
 
         /// <summary>
-        /// Shared with the fade's Completed handler, which reads it when the animation ends, not
-        /// when it starts. The most recent tap therefore decides the final visibility.
+        /// Set by the tap; each fade keeps the value it started with for its Completed handler.
         /// </summary>
         private string op = "expand";
 
@@ -301,10 +300,11 @@ namespace ContacterBook
             Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath("(UIElement.Opacity)"));
 
             Storyboard storyboard = new Storyboard();
+            string curOp = op;
             storyboard.Completed +=
                 delegate
                 {
-                    if(op =="collapse")
+                    if(curOp =="collapse")
                     {
                         sublist.Visibility = System.Windows.Visibility.Collapsed;
                     }

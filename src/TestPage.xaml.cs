@@ -65,8 +65,7 @@ namespace ContacterBook
 
 
             DateTime end = DateTime.Now;
-            // Milliseconds is only the 0–999 part of the TimeSpan, so a 1.25 s load shows 250.
-            MessageBox.Show((end - begin).Milliseconds.ToString()); 
+            MessageBox.Show((end - begin).TotalMilliseconds.ToString()); 
             int t1Count = deptList.Count;
             int t1Count2 = userList.Count;
 
@@ -80,7 +79,7 @@ namespace ContacterBook
             TApplication.initialize();
 
             DateTime end = DateTime.Now;
-            MessageBox.Show((end - begin).Milliseconds.ToString());
+            MessageBox.Show((end - begin).TotalMilliseconds.ToString());
 
         }
     }

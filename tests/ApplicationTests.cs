@@ -173,6 +173,14 @@ namespace ContacterBook.Tests
             TApplication.ApplicationSettings["ProtocolAndHostName"] = "http://127.0.0.1:" + port;
 
             Assert.Equal("http://127.0.0.1:" + port + "/addressbooks/13800000003.xml", TApplication.getDataFileURL());
+
+            // an unknown phone, then no server at all: the message is shown and no address returned
+            TApplication.ApplicationSettings["UserName"] = "99999";
+            Assert.Null(TApplication.getDataFileURL());
+            probe.Start();
+            TApplication.ApplicationSettings["ProtocolAndHostName"] = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Assert.Null(TApplication.getDataFileURL());
         }
 
         private static bool TryConnect(int port)

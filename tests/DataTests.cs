@@ -134,9 +134,10 @@ namespace ContacterBook.Tests
             Assert.Equal("2", Read("a/b/two.txt"));
 
             TFileOperate.moveFolder("a/b", "c");
-            TFileOperate.delFile("c/one.txt");
-            TFileOperate.delFile("c/two.txt");
+            TFileOperate.newFolder("c/d");
+            TFileOperate.newFile("c/d/three.txt", "3");
             TFileOperate.delAllFile("c");
+            TFileOperate.delAllFile("nothere");
             Assert.False(store.DirectoryExists("a/b"));
             Assert.False(store.DirectoryExists("c"));
         }

@@ -195,8 +195,10 @@ namespace ContacterBook.Data
                 }
                 else
                 {
-                    Stream inStream = TitleContainer.OpenStream(addressXmlPath);
-                    addBookParser.Parse(inStream);
+                    using (Stream inStream = TitleContainer.OpenStream(addressXmlPath))
+                    {
+                        addBookParser.Parse(inStream);
+                    }
                 }
 
             }
@@ -230,7 +232,7 @@ namespace ContacterBook.Data
             StringBuilder strBuilder = new StringBuilder();
             strBuilder.Append(ApplicationSettings["ProtocolAndHostName"] as string);
             string checkPath = ApplicationSettings["CheckLastVersionPathAndParams"] as string;
-            strBuilder.Append(String.Format(checkPath, username, password));
+            strBuilder.Append(String.Format(checkPath, HttpUtility.UrlEncode(username), HttpUtility.UrlEncode(password)));
             return strBuilder.ToString();
         }
 
@@ -239,7 +241,7 @@ namespace ContacterBook.Data
             StringBuilder strBuilder = new StringBuilder();
             strBuilder.Append(ApplicationSettings["ProtocolAndHostName"]);
             string getAddressBookPath = ApplicationSettings["GetAddressBookPathAndParams"] as string;
-            strBuilder.Append(String.Format(getAddressBookPath,username, password));
+            strBuilder.Append(String.Format(getAddressBookPath, HttpUtility.UrlEncode(username), HttpUtility.UrlEncode(password)));
             return strBuilder.ToString();
         }
 
@@ -331,13 +333,16 @@ namespace ContacterBook.Data
             System.Threading.ManualResetEvent completed = new System.Threading.ManualResetEvent(false);
             client.OpenReadCompleted += (s, e) =>
             {
-                parser.Parse(e.Result);
+                if (e.Error == null)
+                {
+                    parser.Parse(e.Result);
+                }
                 string from = parser.headers.ContainsKey("gets") ? parser.headers["gets"] : null;
                 fileUrl = parser.headers.ContainsKey("文件") ? parser.headers["文件"] : null;
                 if (!parser.success || from == null || fileUrl == null)
                 {
                     MessageBox.Show("网络故障解析服务器数据失败，请重试！");
-                    throw new Exception();
+                    fileUrl = null;
                 }
                 completed.Set();
             };

@@ -129,10 +129,10 @@ namespace ContacterBook.Data
         {
             StringBuilder builder = new StringBuilder();
 
-            // With a non-null uDepart, recursion follows parent to the root and joins names with
-            // no separator, e.g. "HQ" and child "IT" give "HQIT"; a null uDepart returns only
-            // name.
-            if (uDepart != null && parent != null)
+            // With a non-null uDepart, recursion follows parent up to uDepart (or the root) and
+            // joins names with no separator, e.g. "HQ" and child "IT" give "HQIT"; a null uDepart
+            // returns only name.
+            if (uDepart != null && parent != null && this != uDepart)
             {
                 string nameStr = parent.getPrefixNameUntil(uDepart);
                 builder.Append(nameStr);

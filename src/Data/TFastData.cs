@@ -288,24 +288,26 @@ namespace ContacterBook.Data
 			int cPtr = tagCount;
 			try
 			{
-				IsolatedStorageFile fs = IsolatedStorageFile.GetUserStoreForApplication();
-				IsolatedStorageFileStream st = new IsolatedStorageFileStream(filePath, FileMode.Create, fs);
-				BinaryWriter dw = new BinaryWriter(st);
-				dw.Write(aPtr);						//No.0             aPtr （INT32）
-				dw.Write(bPtr);						//No.1	           bPtr （INT32）
-				dw.Write(cPtr);						//No.2	            cPtr  （INT32）
-				for (int i = 0; i < aPtr; i++) dw.Write(dataBase[i]);					//dataBase     (2bytes * dataPtr)
-				for (int i = 0; i < bPtr; i++) dw.Write(strBase[i]);					//strBase      (strPtr chars)
-				for (int i = 0; i < cPtr; i++)                                         //(len + 31 chars) * tagCount
+				using (IsolatedStorageFile fs = IsolatedStorageFile.GetUserStoreForApplication())
+				using (IsolatedStorageFileStream st = new IsolatedStorageFileStream(filePath, FileMode.Create, fs))
+				using (BinaryWriter dw = new BinaryWriter(st))
 				{
-					dw.Write(tagBase[i].len);
-					for (int j = 0; j < 31; j++) dw.Write(j < tagBase[i].tagName.Length ? tagBase[i].tagName[j] : '\0');
+					dw.Write(aPtr);						//No.0             aPtr （INT32）
+					dw.Write(bPtr);						//No.1	           bPtr （INT32）
+					dw.Write(cPtr);						//No.2	            cPtr  （INT32）
+					for (int i = 0; i < aPtr; i++) dw.Write(dataBase[i]);					//dataBase     (2bytes * dataPtr)
+					for (int i = 0; i < bPtr; i++) dw.Write(strBase[i]);					//strBase      (strPtr chars)
+					for (int i = 0; i < cPtr; i++)                                         //(len + 31 chars) * tagCount
+					{
+						dw.Write(tagBase[i].len);
+						for (int j = 0; j < 31; j++) dw.Write(j < tagBase[i].tagName.Length ? tagBase[i].tagName[j] : '\0');
+					}
+					dw.Close();
+					dw.Dispose();
+					st.Close();
+					fs.Dispose();
+					st.Dispose();
 				}
-				dw.Close();
-				dw.Dispose();
-				st.Close();
-				fs.Dispose();
-				st.Dispose();
 			}
 			catch (Exception e)
 			{
@@ -318,30 +320,32 @@ namespace ContacterBook.Data
 		{
 			try
 			{
-				IsolatedStorageFile fs = IsolatedStorageFile.GetUserStoreForApplication();
-				IsolatedStorageFileStream st = new IsolatedStorageFileStream(filePath, FileMode.Open, fs);
-				BinaryReader dw = new BinaryReader(st);
-				parser = aParser;
-				int aPtr = dw.ReadInt32();
-				int bPtr = dw.ReadInt32();
-				int cPtr = dw.ReadInt32();
-				dataBase = new Int16[aPtr];
-				strBase = new char[bPtr];
-				dataPtr = 0;
-				strPtr = 0;
-				tagCount = (Int16)cPtr;
-				for (int i = 0; i < aPtr; i++) dataBase[i] = dw.ReadInt16();
-				for (int i = 0; i < bPtr; i++) strBase[i] = dw.ReadChar();
-				for (int i = 0; i < cPtr; i++)
+				using (IsolatedStorageFile fs = IsolatedStorageFile.GetUserStoreForApplication())
+				using (IsolatedStorageFileStream st = new IsolatedStorageFileStream(filePath, FileMode.Open, fs))
+				using (BinaryReader dw = new BinaryReader(st))
 				{
-					tagBase[i].len = dw.ReadInt16();
-					for (int j = 0; j < 31; j++) tagBase[i].tagName[j] = dw.ReadChar();
+					parser = aParser;
+					int aPtr = dw.ReadInt32();
+					int bPtr = dw.ReadInt32();
+					int cPtr = dw.ReadInt32();
+					dataBase = new Int16[aPtr];
+					strBase = new char[bPtr];
+					dataPtr = 0;
+					strPtr = 0;
+					tagCount = (Int16)cPtr;
+					for (int i = 0; i < aPtr; i++) dataBase[i] = dw.ReadInt16();
+					for (int i = 0; i < bPtr; i++) strBase[i] = dw.ReadChar();
+					for (int i = 0; i < cPtr; i++)
+					{
+						tagBase[i].len = dw.ReadInt16();
+						for (int j = 0; j < 31; j++) tagBase[i].tagName[j] = dw.ReadChar();
+					}
+					dw.Close();
+					dw.Dispose();
+					st.Close();
+					fs.Dispose();
+					st.Dispose();
 				}
-				dw.Close();
-				dw.Dispose();
-				st.Close();
-				fs.Dispose();
-				st.Dispose();
 			}
 			catch (Exception e)
 			{

@@ -60,6 +60,20 @@ namespace ContacterBook.Data
 		}
 		public static void delAllFile(string path)
 		{
+			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
+			{
+				if (myIsolatedStorage.DirectoryExists(path))
+				{
+					foreach (string f in myIsolatedStorage.GetFileNames(path + "/*"))
+					{
+						myIsolatedStorage.DeleteFile(path + "/" + f);
+					}
+					foreach (string d in myIsolatedStorage.GetDirectoryNames(path + "/*"))
+					{
+						delAllFile(path + "/" + d);
+					}
+				}
+			}
 			delFolder(path);
 		}
 		public static void copyFile(string oldPath, string newPath)

@@ -14,7 +14,7 @@ namespace ContacterBook.Data
         }
         public static string StringLimitTo(string str, int len)
         {
-            if (str.Length - len > 1)
+            if (str.Length > len)
             {
                 return str.Substring(0, len - 1) +"…";
             }

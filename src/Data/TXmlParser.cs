@@ -98,8 +98,9 @@ namespace ContacterBook.Data
                 xmlReader.Close();
                 success = true;
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                exception = e;
                 success = false;
             }
         }

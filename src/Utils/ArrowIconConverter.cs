@@ -19,7 +19,10 @@ namespace ContacterBook.Utils
                 Uri uri = new Uri("Images/test_arrow_dept.png", UriKind.RelativeOrAbsolute);
                 StreamResourceInfo info = Application.GetResourceStream(uri);
                 BitmapImage bitmap = new BitmapImage();
-                bitmap.SetSource(info.Stream);
+                using (info.Stream)
+                {
+                    bitmap.SetSource(info.Stream);
+                }
                 return bitmap;
             }
             else {
@@ -28,7 +31,10 @@ namespace ContacterBook.Utils
                     Uri uri = new Uri("Images/test_arrow_user.png", UriKind.RelativeOrAbsolute);
                     StreamResourceInfo info = Application.GetResourceStream(uri);
                     BitmapImage bitmap = new BitmapImage();
-                    bitmap.SetSource(info.Stream);
+                    using (info.Stream)
+                    {
+                        bitmap.SetSource(info.Stream);
+                    }
                     return bitmap;
                 }
             }

@@ -32,7 +32,10 @@ namespace ContacterBook.Utils
                 var stream = System.Windows.Application.GetResourceStream(uri);
 
                 BitmapImage bitmapImage = new BitmapImage();
-                bitmapImage.SetSource(stream.Stream);
+                using (stream.Stream)
+                {
+                    bitmapImage.SetSource(stream.Stream);
+                }
 
                 return bitmapImage;
             }
@@ -42,7 +45,10 @@ namespace ContacterBook.Utils
                 var stream = System.Windows.Application.GetResourceStream(uri);
 
                 BitmapImage bitmapImage = new BitmapImage();
-                bitmapImage.SetSource(stream.Stream);
+                using (stream.Stream)
+                {
+                    bitmapImage.SetSource(stream.Stream);
+                }
 
                 return bitmapImage;
             }
