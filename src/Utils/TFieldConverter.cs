@@ -3,7 +3,7 @@ using System.Windows.Data;
 
 namespace ContacterBook.Utils
 {
-    public class TFieldConverterm : IValueConverter
+    public class TFieldConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
