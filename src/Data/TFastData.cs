@@ -19,7 +19,7 @@ namespace ContacterBook.Data
 		private class FPerson
 		{
 			private Int16 name;
-			private Int16 filedCount;
+			private Int16 fieldCount;
 		}
 
 		private class FDepartment
@@ -82,12 +82,12 @@ namespace ContacterBook.Data
 		private string LoadString(int len)
 		{
 			if (len == 0) return null;
-			string str64k16 = "";
+			string wholeStr = "";
 			for (int i = 0; i < strBase.Length; i++)
 			{
-				str64k16 += strBase[i];
+				wholeStr += strBase[i];
 			}
-			string r = str64k16.Substring(strPtr, len);
+			string r = wholeStr.Substring(strPtr, len);
 			strPtr += len;
 			return r;
 		}
@@ -107,7 +107,7 @@ namespace ContacterBook.Data
                 i++;
 			}
 			if (i < tagCount) return (Int16)(i + 1);
-			tagBase[i].tagName = str.Substring(0, str.Length).ToCharArray();
+			tagBase[i].tagName = str.ToCharArray();
 			tagBase[i].len = (Int16)str.Length;
 
 			tagCount++;
@@ -273,11 +273,11 @@ namespace ContacterBook.Data
 
 		public void Save(TAddBookParser aParser)
 		{			
-			int maskBase = 512 * 1024;
-			int strMakBase = 4 * maskBase;
-			dataBase = new Int16[maskBase];
+			int dataBaseSize = 512 * 1024;
+			int strBaseSize = 4 * dataBaseSize;
+			dataBase = new Int16[dataBaseSize];
 			dataPtr = 0;
-			strBase = new Char[strMakBase];
+			strBase = new Char[strBaseSize];
 			strPtr = 0;
 			tagCount = 0;
 			parser = aParser;
@@ -322,26 +322,26 @@ namespace ContacterBook.Data
 			{
 				using (IsolatedStorageFile fs = IsolatedStorageFile.GetUserStoreForApplication())
 				using (IsolatedStorageFileStream st = new IsolatedStorageFileStream(filePath, FileMode.Open, fs))
-				using (BinaryReader dw = new BinaryReader(st))
+				using (BinaryReader dr = new BinaryReader(st))
 				{
 					parser = aParser;
-					int aPtr = dw.ReadInt32();
-					int bPtr = dw.ReadInt32();
-					int cPtr = dw.ReadInt32();
+					int aPtr = dr.ReadInt32();
+					int bPtr = dr.ReadInt32();
+					int cPtr = dr.ReadInt32();
 					dataBase = new Int16[aPtr];
 					strBase = new char[bPtr];
 					dataPtr = 0;
 					strPtr = 0;
 					tagCount = (Int16)cPtr;
-					for (int i = 0; i < aPtr; i++) dataBase[i] = dw.ReadInt16();
-					for (int i = 0; i < bPtr; i++) strBase[i] = dw.ReadChar();
+					for (int i = 0; i < aPtr; i++) dataBase[i] = dr.ReadInt16();
+					for (int i = 0; i < bPtr; i++) strBase[i] = dr.ReadChar();
 					for (int i = 0; i < cPtr; i++)
 					{
-						tagBase[i].len = dw.ReadInt16();
-						for (int j = 0; j < 31; j++) tagBase[i].tagName[j] = dw.ReadChar();
+						tagBase[i].len = dr.ReadInt16();
+						for (int j = 0; j < 31; j++) tagBase[i].tagName[j] = dr.ReadChar();
 					}
-					dw.Close();
-					dw.Dispose();
+					dr.Close();
+					dr.Dispose();
 					st.Close();
 					fs.Dispose();
 					st.Dispose();
