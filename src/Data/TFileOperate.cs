@@ -12,11 +12,9 @@ namespace ContacterBook.Data
 		{
 			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
 			{
-				string folderName = folderPath;
-				folderName = folderName.ToString();
-				if (!myIsolatedStorage.DirectoryExists(folderName))
+				if (!myIsolatedStorage.DirectoryExists(folderPath))
 				{
-					myIsolatedStorage.CreateDirectory(folderName);
+					myIsolatedStorage.CreateDirectory(folderPath);
 				}
 			}
 		}
@@ -24,13 +22,11 @@ namespace ContacterBook.Data
 		{
 			using (IsolatedStorageFile myIsolatedStorage = IsolatedStorageFile.GetUserStoreForApplication())
 			{
-				string fileName = filePathAndName;
-				fileName = fileName.ToString();
-				if (myIsolatedStorage.FileExists(fileName))
+				if (myIsolatedStorage.FileExists(filePathAndName))
 				{
-					myIsolatedStorage.DeleteFile(fileName);
+					myIsolatedStorage.DeleteFile(filePathAndName);
 				}
-				using (StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(fileName, FileMode.OpenOrCreate, myIsolatedStorage)))
+				using (StreamWriter sw = new StreamWriter(new IsolatedStorageFileStream(filePathAndName, FileMode.OpenOrCreate, myIsolatedStorage)))
 				{
 					sw.Write(fileContent);
 					sw.Close();
