@@ -33,36 +33,32 @@ namespace ContacterBook.Data
 		 */
 		public override void StartElement(string localName, List<TXmlAttribute> attributes)
 		{
-            string name =  localName;
             depth++;
             switch(nodeType)
             {       
                 case TXmlNodeType.TNodeRoot:
 
-                    if(name.Equals("部门"))
-                    {           
-                        //开始解析到第一个部门标签
-                        if(name.Equals("部门"))
+                    //开始解析到第一个部门标签
+                    if(localName.Equals("部门"))
+                    {
+                        //创建一个部门对象
+                        TDepartment parentDep   = curDepartment;
+                        curDepartment           = new TDepartment();
+                        curDepartment.parent    = parentDep;
+
+                        if(parentDep == null)
                         {
-                            //创建一个部门对象
-                            TDepartment parentDep   = curDepartment;
-                            curDepartment           = new TDepartment();
-                            curDepartment.parent    = parentDep;
-
-                            if(parentDep == null)
-                            {
-                               topDepartment = curDepartment;
-                            }
-                            else 
-                            	parentDep.subDeparts.Add(curDepartment);
-
-							nodeType = TXmlNodeType.TNodeDepartment;
+                           topDepartment = curDepartment;
                         }
+                        else 
+                        	parentDep.subDeparts.Add(curDepartment);
+
+						nodeType = TXmlNodeType.TNodeDepartment;
                     }
                     break;
 
                 case TXmlNodeType.TNodeDepartment:
-                    if(name.Equals("部门"))
+                    if(localName.Equals("部门"))
                     {
                         TDepartment parentDep   = curDepartment;
                         curDepartment           = new TDepartment();
@@ -76,7 +72,7 @@ namespace ContacterBook.Data
                         	parentDep.subDeparts.Add(curDepartment);
                         nodeType = TXmlNodeType.TNodeDepartment;
                     }
-                    else if(name.Equals("员工"))
+                    else if(localName.Equals("员工"))
                     {
                         nodeType        = TXmlNodeType.TNodePerson;
                         curPerson       = new TPerson();
@@ -105,7 +101,6 @@ namespace ContacterBook.Data
 		 */
 		public override void EndElement(string localName)
 		{
-            string name = localName;
             switch(nodeType)
             {           
                 case TXmlNodeType.TNodeRoot:
@@ -114,7 +109,7 @@ namespace ContacterBook.Data
                         {
                             if(curString != null)
                             {
-                                headers.Add(name, curString);
+                                headers.Add(localName, curString);
                             }
                         }
                         break;
@@ -122,7 +117,7 @@ namespace ContacterBook.Data
 
                 case TXmlNodeType.TNodeDepartment:
                     {
-                        if(name.Equals("部门"))
+                        if(localName.Equals("部门"))
                         {
                             curDepartment = curDepartment.parent;
                             if(curDepartment == null)
@@ -131,14 +126,14 @@ namespace ContacterBook.Data
                                 nodeType = TXmlNodeType.TNodeRoot;
                             }
                         }   
-                        else if(name.Equals("名称"))
+                        else if(localName.Equals("名称"))
                         {
                             curDepartment.name = curString;
                         }
                         else 
                         {
                             TField field    = new TField();
-                            field.name      = name;
+                            field.name      = localName;
                             field.value     = curString;
                             field.attribute = curAttribute;
                             curDepartment.fields.Add(field);
@@ -148,18 +143,18 @@ namespace ContacterBook.Data
 
                 case TXmlNodeType.TNodePerson:
                     {
-                        if(name.Equals("员工"))
+                        if(localName.Equals("员工"))
                         {
                             nodeType = TXmlNodeType.TNodeDepartment;
                         }
-                        else if(name.Equals("名称"))
+                        else if(localName.Equals("名称"))
                         {
                             curPerson.name = curString;
                         }
                         else 
                         {
                             TField field    = new TField();
-                            field.name      = name;
+                            field.name      = localName;
                             field.value     = curString;
                             field.attribute = curAttribute;
                             curPerson.fields.Add(field);
