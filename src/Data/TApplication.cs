@@ -40,7 +40,6 @@ namespace ContacterBook.Data
 
             //check if need clean files
             string initDataFileSymbol = "AnyString254"; //CHANGE THIS STRING ON EVERY PUBLISH TIME
-            bool needCleanData = false;
             string initStr = "";
             if (ApplicationSettings.Contains("initDataFileSymbol"))
             {
@@ -48,12 +47,8 @@ namespace ContacterBook.Data
             }
             if (!initStr.Equals(initDataFileSymbol))
             {
-                needCleanData = true;
-                if (needCleanData)
-                {
-                    TFileOperate.delFile(addressXmlPath);
-                    TFileOperate.delFile(fastDataPath);
-                }
+                TFileOperate.delFile(addressXmlPath);
+                TFileOperate.delFile(fastDataPath);
                 ApplicationSettings["initDataFileSymbol"] = initDataFileSymbol;
                 //default settings
                 setDefaultSettings();
@@ -289,7 +284,7 @@ namespace ContacterBook.Data
             TDepartment currentUserDepartment = getCurrentUserDepart();
             if (currentUserDepartment != null)
             {
-                currentUserDepartment = getCurrentUserDepart().parent;
+                currentUserDepartment = currentUserDepartment.parent;
                 if (currentUserDepartment == null)
                 {
                     currentUserDepartment = getTopDepart();
@@ -327,7 +322,7 @@ namespace ContacterBook.Data
 
             string interfaceURL = getGetAddressBookURL(username, password);
             string myInfo = "（手机信息）*（另一个手机信息）";
-            interfaceURL = interfaceURL + "&p=" + System.Net.HttpUtility.UrlEncode(myInfo);
+            interfaceURL = interfaceURL + "&p=" + HttpUtility.UrlEncode(myInfo);
             TAddBookParser parser = new TAddBookParser();
             WebClient client = new WebClient();
             System.Threading.ManualResetEvent completed = new System.Threading.ManualResetEvent(false);
@@ -369,16 +364,16 @@ namespace ContacterBook.Data
                 };
                 itemList.Add(item);
             }
-            foreach (TDepartment item in depart.subDeparts)
+            foreach (TDepartment subDepart in depart.subDeparts)
             {
-                ListItem item11 = new ListItem()
+                ListItem item = new ListItem()
                 {
-                    Depart = item,
-                    Name = item.name,
+                    Depart = subDepart,
+                    Name = subDepart.name,
                     DepartOrPersonSource = "/Images/department.png",
-                    Parent = item.parent
+                    Parent = subDepart.parent
                 };
-                itemList.Add(item11);
+                itemList.Add(item);
             }
             return itemList;
         }
