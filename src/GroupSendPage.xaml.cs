@@ -183,10 +183,10 @@ namespace ContacterBook
             InitializeComponent();//所有我们用代码创建的控件必须放在InitializeComponet 方法的后面
             if (App.CurrentSelectedTDepartment != null)
             {
-                TDepartment _tDepart = App.CurrentSelectedTDepartment;
+                TDepartment tDepart = App.CurrentSelectedTDepartment;
                 // Passed in as null, so the call must fill it before the loop below reads it.
-                List <ContacterBook.Data.TDepartment> tDepartList = null;
-                _tDepart.getTDepartmentList(ref tDepartList, _tDepart);
+                List<TDepartment> tDepartList = null;
+                tDepart.getTDepartmentList(ref tDepartList, tDepart);
                 foreach (TDepartment departInfo in tDepartList)
                 {
                     Department depart = new Department();
@@ -293,7 +293,7 @@ namespace ContacterBook
                 Duration = new Duration(TimeSpan.FromSeconds(0.2)),
                 From = from,
                 To = to,
-                FillBehavior = System.Windows.Media.Animation.FillBehavior.Stop
+                FillBehavior = FillBehavior.Stop
             };
 
             Storyboard.SetTarget(opacityAnimation, obj);
@@ -331,7 +331,7 @@ namespace ContacterBook
             fromKeyFrame.KeyTime = TimeSpan.Zero;
             EasingDoubleKeyFrame toKeyFrame = new EasingDoubleKeyFrame();
             toKeyFrame.Value = to;
-            toKeyFrame.KeyTime = TimeSpan.Zero.Add(TimeSpan.FromMilliseconds(200));
+            toKeyFrame.KeyTime = TimeSpan.FromMilliseconds(200);
 
             ascendAnim.KeyFrames.Add(fromKeyFrame);
             ascendAnim.KeyFrames.Add(toKeyFrame);
