@@ -66,8 +66,6 @@ namespace ContacterBook
 
             DateTime end = DateTime.Now;
             MessageBox.Show((end - begin).TotalMilliseconds.ToString()); 
-            int t1Count = deptList.Count;
-            int t1Count2 = userList.Count;
 
         }
 
